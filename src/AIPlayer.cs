@@ -1192,7 +1192,7 @@ public class AIPlayer : MonoBehaviour {
         }
 
         //Melee cicle weapon, if has more that 2 melee weapons
-        if (isMelee && playerWeapon.Weapons.Count > 2 && aiState != AIState.Attack)
+        if (isMelee && playerWeapon.weapons.Count > 2 && aiState != AIState.Attack)
         {
             CicleWeapons();
         }
@@ -1326,7 +1326,7 @@ public class AIPlayer : MonoBehaviour {
     private void CicleWeapons()
     {
         // if ammo is zero, select next weapon
-        int WEACount = playerWeapon.Weapons.Count;
+        int WEACount = playerWeapon.weapons.Count;
         int CWIndex = playerWeapon.CurrentWeaponIndex;
      
         if (playerWeapon.activeWeapon.ammo == 0)
@@ -1757,7 +1757,7 @@ public class AIPlayer : MonoBehaviour {
                 messageLog = "Time to finish level reach more than 20 minutes";
                 writeLog("<p>" + messageLog + "</p>");
 
-                messageLog = string.Format("Game: {0}, Level: {1}", Application.productName, SceneManagement.Name);
+                messageLog = string.Format("Game: {0}, Level: {1}", Application.productName, scene.name);
                 writeLog("<p>" + messageLog + "</p>");
 
                 messageLog = string.Format("Player position: {0}\nAI state:{1}", transform.position.ToString(), aiState.ToString());

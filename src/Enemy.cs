@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An enemy
+/// </summary>
+public class Enemy : MonoBehaviour
+{
+}

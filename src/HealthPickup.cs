@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A health pickup
+/// </summary>
+public class HealthPickup : MonoBehaviour
+{
+}

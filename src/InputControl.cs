@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's touch input
+/// </summary>
+public class InputControl : MonoBehaviour
+{
+}

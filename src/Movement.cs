@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's movement from the input
+/// </summary>
+public class Movement : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The camera's look from the input
+/// </summary>
+public class SmoothMouseLook : MonoBehaviour
+{
+}
