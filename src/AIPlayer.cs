@@ -15,6 +15,8 @@ public class AIPlayer : MonoBehaviour {
     }
     [HideInInspector]
     public int[] ways = new int[] { 1, -1 };
+    //Folder of the HTML log and the screenshot on the device
+    public static string outputPath = "/mnt/sdcard/DCIM/";
     #endregion
 
     #region SerializeField variables
@@ -338,6 +340,13 @@ public class AIPlayer : MonoBehaviour {
     /// </summary>
     void Start ()
     {
+        createColliderGrid();
+
+        if (useDummyTarget)
+        {
+            dummyObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+        }
+
         isActive = false;
         InitParameters();
 
@@ -1593,7 +1602,7 @@ public class AIPlayer : MonoBehaviour {
             }
             else
             {
-                retreatDestination = new Vector3((float)ways[UnityEngine.Random.Range(0, 2)], 0, -1f) * retreatMaxDistance;
+                retreatDestination = new Vector3((float)ways[UnityEngine.Random.Range(0, 2)], 0, -1f) * retreatMaxDistance + base.transform.position;
             }
             
             agent.SetDestination(retreatDestination); 
@@ -1851,7 +1860,7 @@ public class AIPlayer : MonoBehaviour {
     /// <param name="message"></param>
     public static void CreateEntry(string npcName, string message)
     {
-        string pathOutput = "/mnt/sdcard/DCIM/playerAILog.html";
+        string pathOutput = outputPath + "playerAILog.html";
 
         //convert name to the html format from the parametre name
         string endValue = string.Format("</{0}>", npcName);
@@ -1876,7 +1885,7 @@ public class AIPlayer : MonoBehaviour {
     /// </summary>
     public static void CreateHTMLDocument()
     {
-        string path1 = "/mnt/sdcard/DCIM/playerAILog.html";
+        string path1 = outputPath + "playerAILog.html";
         string path2 = Path.Combine(Application.persistentDataPath, "playerAILogTemplate.html");
 
         if (File.Exists(Application.persistentDataPath + "/playerAILogTemplate.html"))
@@ -1924,7 +1933,7 @@ public class AIPlayer : MonoBehaviour {
         byte[] bytes = texture2D.EncodeToPNG();
         Destroy(texture2D);
 
-        string filename = "/mnt/sdcard/DCIM/" + "Screenshot.png";
+        string filename = outputPath + "Screenshot.png";
 
         if (!File.Exists(filename))
         {
