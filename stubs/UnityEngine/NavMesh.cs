@@ -52,7 +52,7 @@ namespace UnityEngine.AI
         public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
         {
             Rect? area = AreaAt(sourcePosition);
-            hit = new NavMeshHit { position = sourcePosition };
+            hit = new NavMeshHit();
             return area == null || !Contains(area.Value, targetPosition);
         }
 
