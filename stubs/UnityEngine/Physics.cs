@@ -67,12 +67,16 @@ namespace UnityEngine
         {
             hitInfo = new RaycastHit { distance = Mathf.Infinity };
             Vector3 dir = direction.normalized;
+            if (dir.sqrMagnitude == 0f)
+            {
+                return false;
+            }
             foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
             {
                 Vector3 min = box.min, max = box.max;
                 float near = 0f, far = Mathf.Infinity;
                 bool holdsOrigin = Slab(origin.x, 0f, min.x, max.x, ref near, ref far) && Slab(origin.y, 0f, min.y, max.y, ref near, ref far) && Slab(origin.z, 0f, min.z, max.z, ref near, ref far);
-                if (box.gameObject.layer == 2 || holdsOrigin || dir.sqrMagnitude == 0f)
+                if (box.gameObject.layer == 2 || holdsOrigin)
                 {
                     continue;
                 }
