@@ -673,7 +673,7 @@ public class AIPlayer : MonoBehaviour {
                 distanceToAmmoPickup = Mathf.Infinity;
                 distanceToHealthPickup = Mathf.Infinity;
                 distanceToWeaponPickup = Mathf.Infinity;
-                minimalSquareDistanceToDroppedCube = Mathf.Infinity;
+                distanceToDroppedCubes = Mathf.Infinity;
                 aiFire = false;
                 InitParameters();
                 findObjects();
@@ -1214,7 +1214,7 @@ public class AIPlayer : MonoBehaviour {
             }
             else if (distanceToTarget < listenRadius && distanceToTarget > attackRadius)
             {
-                if (fpsPlayer.hitPoints > minimumHealth || currentWeaponNoEmpty)
+                if (fpsPlayer.hitPoints > minimumHealth && currentWeaponNoEmpty)
                     aiState = AIState.Chase;
                 else if (!currentWeaponNoEmpty)
                 {
@@ -1444,6 +1444,7 @@ public class AIPlayer : MonoBehaviour {
         }
 
         //Evaluate all enemies
+        distanceToEnemy = Mathf.Infinity;
         for (int i = 0; i < enemies.Length; i++)
         {
             Transform shortTransform = enemies[i].GetComponent<Transform>();
@@ -1559,7 +1560,7 @@ public class AIPlayer : MonoBehaviour {
                 distanceToAmmoPickup = Mathf.Infinity;
                 distanceToHealthPickup = Mathf.Infinity;
                 distanceToWeaponPickup = Mathf.Infinity;
-                minimalSquareDistanceToDroppedCube = Mathf.Infinity;
+                distanceToDroppedCubes = Mathf.Infinity;
                 refreshTargets();
                 InitParameters();
             }
@@ -1574,7 +1575,7 @@ public class AIPlayer : MonoBehaviour {
                 distanceToAmmoPickup = Mathf.Infinity;
                 distanceToHealthPickup = Mathf.Infinity;
                 distanceToWeaponPickup = Mathf.Infinity;
-                minimalSquareDistanceToDroppedCube = Mathf.Infinity;
+                distanceToDroppedCubes = Mathf.Infinity;
                 refreshTargets();
                 InitParameters();
             }
@@ -1772,8 +1773,11 @@ public class AIPlayer : MonoBehaviour {
                 messageLog = string.Format("Player position: {0}\nAI state:{1}", transform.position.ToString(), aiState.ToString());
                 writeLog("<p>" + messageLog + "</p>");
 
-                messageLog = string.Format("Target name: {0}\nTarget Position:{1}", target.gameObject.name, target.position.ToString());
-                writeLog("<p>" + messageLog + "</p>");
+                if (target)
+                {
+                    messageLog = string.Format("Target name: {0}\nTarget Position:{1}", target.gameObject.name, target.position.ToString());
+                    writeLog("<p>" + messageLog + "</p>");
+                }
 
                 TakeScreenshot();
                 writeLog("<p>Screenshot: <img src='Screenshot.png' alt='Last Position' style='width: 1440px; height: 900px;'> </p>");
@@ -1866,14 +1870,23 @@ public class AIPlayer : MonoBehaviour {
         string endValue = string.Format("</{0}>", npcName);
         string text = message;
 
-        //Again read the whole file
+        //Again read the whole file, if the template made it
+        if (!File.Exists(pathOutput))
+        {
+            return;
+        }
         string[] allLines = File.ReadAllLines(pathOutput);
         List<string> myList = new List<string>(allLines);
 
         Debug.LogFormat("Number of lines: {0} Array, Number of lines: {1} List", allLines.Length, myList.Count);
 
-        //Insert the text in the correct context
-        myList.Insert(myList.IndexOf(endValue), text);
+        //Insert the text in the correct context, if the end value stands alone on a line
+        int endIndex = myList.IndexOf(endValue);
+        if (endIndex < 0)
+        {
+            return;
+        }
+        myList.Insert(endIndex, text);
         string[] resultLines = myList.ToArray();
 
         //Save the file again

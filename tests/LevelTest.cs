@@ -25,6 +25,7 @@ public abstract class LevelTest
         }
         folder = Path.Combine(Path.GetTempPath(), "aiplayer-test-" + Guid.NewGuid().ToString("N"));
         UnityEngine.Random.InitState(1);
+        quit = false;
         Application.quitting += OnQuit;
         Game.Start(folder);
     }

@@ -33,9 +33,14 @@ public class SessionTests : LevelTest
         Assert.That(AI.getHit, Is.False);
     }
 
-    [Test]
-    public void PastTwentyMinutesTheSessionIsLoggedWithAScreenshotAndEnds()
+    [TestCase(true)]
+    [TestCase(false)]
+    public void PastTwentyMinutesTheSessionIsLoggedWithAScreenshotAndEnds(bool enemiesLeft)
     {
+        if (!enemiesLeft)
+        {
+            Array.ForEach(Enemies, UnityEngine.Object.Destroy);
+        }
         Run(1);
         PlayerLoop.Frame(1199f);
         Assert.That(quit, Is.False);

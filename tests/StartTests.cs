@@ -35,4 +35,21 @@ public class StartTests : LevelTest
         Assert.That(html.Skip(body + 1).Take(text.Length), Is.EqualTo(text));
         Assert.That(html[body + 1 + text.Length], Is.EqualTo("</body>"));
     }
+
+    [TestCase(null)]
+    [TestCase("<html><body></body></html>")]
+    public void WithoutAPlaceInTheHtmlLogEveryEntryStillLandsInTheTextLog(string html)
+    {
+        File.Delete(Path.Combine(folder, "playerAILog.html"));
+        if (html != null)
+        {
+            File.WriteAllText(Path.Combine(folder, "playerAILog.html"), html);
+        }
+
+        Run(20);
+
+        string[] text = File.ReadAllLines(Path.Combine(folder, "playerAILog.txt"));
+        Assert.That(text[1], Is.EqualTo("<p><font color='blue'>Bundle: <b>com.fpsshooter.game</b>, BVC: <b>1.0</b></font></p>"));
+        Assert.That(AI.aiState, Is.EqualTo(AIPlayer.AIState.Chase));
+    }
 }

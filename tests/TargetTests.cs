@@ -30,6 +30,31 @@ public class TargetTests : LevelTest
         Assert.That(Log, Does.Contain("<p>Going to the Health pickup</p>"));
     }
 
+    [Test]
+    public void ATargetThatMovesBeyondTheSafeDistanceLeavesTheAIFreeToPickUp()
+    {
+        GameObject enemy = OnlyEnemyAt(new Vector3(0f, 0f, 20f));
+        Run(1);
+        enemy.transform.position = new Vector3(0f, 0f, 450f);
+        Vector3 health = Object.FindObjectOfType<HealthPickup>().transform.position;
+
+        Run(50);
+
+        Assert.That(Distance(Player.position, health), Is.LessThan(0.1f));
+    }
+
+    [Test]
+    public void AfterTheTargetGoesMissingACubeBeyondItsPickupDistanceIsLeft()
+    {
+        Enemies[1].transform.position = new Vector3(0f, 0f, 450f);
+        Run(10);
+        Object.Destroy(AI.target.gameObject);
+
+        Run(50);
+
+        Assert.That(Log, Does.Not.Contain("Pickup closest cube"));
+    }
+
     [TestCase("HealthPickup", "CubePickup", "Pickup closest cube")]
     [TestCase("HealthPickup CubePickup", "WeaponPickupC17", "Pickup closest weapon")]
     [TestCase("HealthPickup CubePickup WeaponPickupC17", "AmmoPickupC17", "Pickup closest ammo")]
@@ -48,10 +73,12 @@ public class TargetTests : LevelTest
         Assert.That(Log, Does.Contain(entry));
     }
 
-    [Test]
-    public void WithHealthBelowMinimumNearAnEnemyTheAIFindsTheHealthPickup()
+    [TestCase(20f)]
+    [TestCase(40f)]
+    public void WithHealthBelowMinimumNearAnEnemyTheAIFindsTheHealthPickup(float enemyDistance)
     {
-        OnlyEnemyAt(new Vector3(0f, 0f, 20f));
+        OnlyEnemyAt(new Vector3(0f, 0f, enemyDistance));
+        Run(1);
         Object.FindObjectOfType<FPSPlayer>().hitPoints = 0f;
         Vector3 health = Object.FindObjectOfType<HealthPickup>().transform.position;
 
