@@ -1592,18 +1592,18 @@ public class AIPlayer : MonoBehaviour {
         if (canRetreat)
         {
             //Right back retreat chooses a random side
-            Vector3 retreatDestination = new Vector3();
+            Vector3 retreatDestination;
             if(null == gridObjects[6])
             {
-                retreatDestination = base.transform.right * -1f * retreatMaxDistance + base.transform.position;
+                retreatDestination = transform.right * -1f * retreatMaxDistance + transform.position;
             }
             else if (null == gridObjects[2])
             {
-                retreatDestination = base.transform.right * retreatMaxDistance + base.transform.position;
+                retreatDestination = transform.right * retreatMaxDistance + transform.position;
             }
             else
             {
-                retreatDestination = new Vector3((float)ways[UnityEngine.Random.Range(0, 2)], 0, -1f) * retreatMaxDistance + base.transform.position;
+                retreatDestination = new Vector3(ways[UnityEngine.Random.Range(0, ways.Length)], 0, -1f) * retreatMaxDistance + transform.position;
             }
             
             agent.SetDestination(retreatDestination); 
