@@ -1860,15 +1860,14 @@ public class AIPlayer : MonoBehaviour {
     /// <summary>
     /// Creates entries on the outputfile.html
     /// </summary>
-    /// <param name="npcName"></param>
+    /// <param name="tagName"></param>
     /// <param name="message"></param>
-    public static void CreateEntry(string npcName, string message)
+    public static void CreateEntry(string tagName, string message)
     {
         string pathOutput = outputPath + "playerAILog.html";
 
         //convert name to the html format from the parametre name
-        string endValue = string.Format("</{0}>", npcName);
-        string text = message;
+        string endValue = string.Format("</{0}>", tagName);
 
         //Again read the whole file, if the template made it
         if (!File.Exists(pathOutput))
@@ -1886,7 +1885,7 @@ public class AIPlayer : MonoBehaviour {
         {
             return;
         }
-        myList.Insert(endIndex, text);
+        myList.Insert(endIndex, message);
         string[] resultLines = myList.ToArray();
 
         //Save the file again
@@ -1898,8 +1897,8 @@ public class AIPlayer : MonoBehaviour {
     /// </summary>
     public static void CreateHTMLDocument()
     {
-        string path1 = outputPath + "playerAILog.html";
-        string path2 = Path.Combine(Application.persistentDataPath, "playerAILogTemplate.html");
+        string pathOutput = outputPath + "playerAILog.html";
+        string pathTemplate = Path.Combine(Application.persistentDataPath, "playerAILogTemplate.html");
 
         if (File.Exists(Application.persistentDataPath + "/playerAILogTemplate.html"))
         {
@@ -1912,11 +1911,11 @@ public class AIPlayer : MonoBehaviour {
             Debug.Log("HTML Template NOT founded on Resources (1)");
         }
 
-        if (File.Exists(path2))
+        if (File.Exists(pathTemplate))
         {
             Debug.Log("HTML Template founded on Resources");
             //Copy the file on the persistent path to update
-            File.Copy(path2, path1, true);
+            File.Copy(pathTemplate, pathOutput, true);
         }
         else
         {
