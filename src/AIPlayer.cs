@@ -1335,14 +1335,13 @@ public class AIPlayer : MonoBehaviour {
     private void CicleWeapons()
     {
         // if ammo is zero, select next weapon
-        int WEACount = playerWeapon.weapons.Count;
-        int CWIndex = playerWeapon.CurrentWeaponIndex;
+        int currentWeaponIndex = playerWeapon.CurrentWeaponIndex;
      
         if (playerWeapon.activeWeapon.ammo == 0)
         {
             playerWeapon.SwitchToNext();
 
-            messageLog = string.Format("<color=green><b>Cicling weapon: {0}, Weapon: {1}</b></color>", CWIndex, playerWeapon.activeWeapon.id);
+            messageLog = string.Format("<color=green><b>Cicling weapon: {0}, Weapon: {1}</b></color>", currentWeaponIndex, playerWeapon.activeWeapon.id);
             Debug.LogFormat("{0}", messageLog);
             writeLog("<p>" + messageLog + "</p>");
         }
