@@ -184,7 +184,7 @@ public class AIPlayer : MonoBehaviour {
     private int minimumAmmoPercentage;
     private Coroutine counterTime;
     private Coroutine retreatTimer;
-    private Coroutine underATTCK;
+    private Coroutine underAttackTimer;
 
     [SerializeField]
     [ReadOnly]
@@ -1732,10 +1732,10 @@ public class AIPlayer : MonoBehaviour {
     {
         getHit = true;
 
-        if (underATTCK != null)
-            StopCoroutine(underATTCK);
+        if (underAttackTimer != null)
+            StopCoroutine(underAttackTimer);
 
-        underATTCK = StartCoroutine("ImUnderAttack");
+        underAttackTimer = StartCoroutine("ImUnderAttack");
     }
 
     /// <summary>
