@@ -807,12 +807,12 @@ public class AIPlayer : MonoBehaviour {
     /// </summary>
     private void findObjects()
     {
-        HealthPickup[] HealthPickup = FindObjectsOfType<HealthPickup>();
-        AmmoPickupC17[] AmmoPickupC17 = FindObjectsOfType<AmmoPickupC17>();
-        WeaponPickupC17[] WeaponPickup = FindObjectsOfType<WeaponPickupC17>();
-        CubePickup[] CubesPickup = FindObjectsOfType<CubePickup>();
+        HealthPickup[] foundHealthPickups = FindObjectsOfType<HealthPickup>();
+        AmmoPickupC17[] foundAmmoPickups = FindObjectsOfType<AmmoPickupC17>();
+        WeaponPickupC17[] foundWeaponPickups = FindObjectsOfType<WeaponPickupC17>();
+        CubePickup[] foundCubePickups = FindObjectsOfType<CubePickup>();
         
-        Enemy[] enem = FindObjectsOfType<Enemy>();
+        Enemy[] foundEnemies = FindObjectsOfType<Enemy>();
 
         healthPickups.Clear();
         ammoPickups.Clear();
@@ -822,83 +822,83 @@ public class AIPlayer : MonoBehaviour {
         float delta = 0;
 
         // Enemies are GameObject
-        enemies = new GameObject[enem.Length];
+        enemies = new GameObject[foundEnemies.Length];
 
         //Pickups is a GameObject thus we can not take directly their properties
-        for (int x = 0; x < HealthPickup.Length; x++)
+        for (int x = 0; x < foundHealthPickups.Length; x++)
         {
             path = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, HealthPickup[x].transform.position, NavMesh.AllAreas, path);
-            delta = Mathf.Abs(transform.position.y - HealthPickup[x].transform.position.y);
+            NavMesh.CalculatePath(transform.position, foundHealthPickups[x].transform.position, NavMesh.AllAreas, path);
+            delta = Mathf.Abs(transform.position.y - foundHealthPickups[x].transform.position.y);
 
             //Added a complete path validator, No to add tiny pickups outside the edge of navmesh, because then player gets stuck
             if (path.status == NavMeshPathStatus.PathComplete && delta < 100f)
             {
-                healthPickups.Add(HealthPickup[x].gameObject);
+                healthPickups.Add(foundHealthPickups[x].gameObject);
             }
             else
             {
-                messageLog = string.Format("Health Pickup {0} is not reachable", HealthPickup[x].gameObject.name);
+                messageLog = string.Format("Health Pickup {0} is not reachable", foundHealthPickups[x].gameObject.name);
                 Debug.LogWarningFormat("{0}", messageLog);
                 writeLog("<p>" + messageLog + "</p>");
             }
         }
 
         //Pickups is a GameObject thus we can not take directly their properties
-        for (int x = 0; x < AmmoPickupC17.Length; x++)
+        for (int x = 0; x < foundAmmoPickups.Length; x++)
         {
             path = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, AmmoPickupC17[x].transform.position, NavMesh.AllAreas, path);
-            delta = Mathf.Abs(transform.position.y - AmmoPickupC17[x].transform.position.y);
+            NavMesh.CalculatePath(transform.position, foundAmmoPickups[x].transform.position, NavMesh.AllAreas, path);
+            delta = Mathf.Abs(transform.position.y - foundAmmoPickups[x].transform.position.y);
 
             //Added a complete path validator, No to add tiny pickups outside the edge of navmesh, because then player gets stuck
             if (path.status == NavMeshPathStatus.PathComplete && delta < 100f)
             {
-                ammoPickups.Add(AmmoPickupC17[x].gameObject);
+                ammoPickups.Add(foundAmmoPickups[x].gameObject);
             }
             else
             {
-                messageLog = string.Format("Ammo Pickup {0} is not reachable", AmmoPickupC17[x].gameObject.name);
+                messageLog = string.Format("Ammo Pickup {0} is not reachable", foundAmmoPickups[x].gameObject.name);
                 Debug.LogWarningFormat("{0}", messageLog);
                 writeLog("<p>" + messageLog + "</p>");
             }
         }
 
         //Pickups is a GameObject thus we can not take directly their properties
-        for (int x = 0; x < WeaponPickup.Length; x++)
+        for (int x = 0; x < foundWeaponPickups.Length; x++)
         {
             path = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, WeaponPickup[x].transform.position, NavMesh.AllAreas, path);
-            delta = Mathf.Abs(transform.position.y - WeaponPickup[x].transform.position.y);
+            NavMesh.CalculatePath(transform.position, foundWeaponPickups[x].transform.position, NavMesh.AllAreas, path);
+            delta = Mathf.Abs(transform.position.y - foundWeaponPickups[x].transform.position.y);
 
             //Added a complete path validator, No to add tiny pickups outside the edge of navmesh, because then player gets stuck
             if (path.status == NavMeshPathStatus.PathComplete && delta < 100f)
             {
-                weaponPickups.Add(WeaponPickup[x].gameObject);
+                weaponPickups.Add(foundWeaponPickups[x].gameObject);
             }
             else
             {
-                messageLog = string.Format("Weapon Pickup {0} is not reachable", WeaponPickup[x].gameObject.name);
+                messageLog = string.Format("Weapon Pickup {0} is not reachable", foundWeaponPickups[x].gameObject.name);
                 Debug.LogWarningFormat("{0}", messageLog);
                 writeLog("<p>" + messageLog + "</p>");
             }
         }
 
         //Pickups is a GameObject thus we can not take directly their properties
-        for (int x = 0; x < CubesPickup.Length; x++)
+        for (int x = 0; x < foundCubePickups.Length; x++)
         {
             path = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, CubesPickup[x].transform.position, NavMesh.AllAreas, path);
-            delta = Mathf.Abs(transform.position.y - CubesPickup[x].transform.position.y);
+            NavMesh.CalculatePath(transform.position, foundCubePickups[x].transform.position, NavMesh.AllAreas, path);
+            delta = Mathf.Abs(transform.position.y - foundCubePickups[x].transform.position.y);
 
             //Added a complete path validator, No to add tiny pickups outside the edge of navmesh, because then player gets stuck
             if (path.status == NavMeshPathStatus.PathComplete && delta < 100f)
             {
-                droppedCubesPickups.Add(CubesPickup[x].gameObject);
+                droppedCubesPickups.Add(foundCubePickups[x].gameObject);
             }
             else
             {
-                messageLog = string.Format("cube Pickup {0} is not reachable", CubesPickup[x].gameObject.name);
+                messageLog = string.Format("cube Pickup {0} is not reachable", foundCubePickups[x].gameObject.name);
                 Debug.LogWarningFormat("{0}", messageLog);
                 writeLog("<p>" + messageLog + "</p>");
             }
@@ -908,7 +908,7 @@ public class AIPlayer : MonoBehaviour {
         // thus, some legs are in the map, but other legss are not on the map
         for (int x = 0; x < enemies.Length; x++)
         {
-            enemies[x] = enem[x].gameObject;
+            enemies[x] = foundEnemies[x].gameObject;
         }
     }
     #endregion
